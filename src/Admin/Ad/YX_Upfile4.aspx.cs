@@ -1,0 +1,57 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+public partial class Admin_Ad_YX_Upfile4 : System.Web.UI.Page
+{
+    protected void Page_Load(object sender, EventArgs e)
+    {
+
+    }
+    protected void Button1_Click(object sender, EventArgs e)
+    {
+        if (FileUpload1.PostedFile != null)
+        {
+            string webpath = "YX_UpFile/Big/";
+            string filename = FileUpload1.FileName;
+            int num1 = filename.IndexOf(".");
+            string filetype = filename.Substring(num1 + 1).ToLower();
+
+            if (filetype != "jpg")
+            {
+                Response.Write("<script>alert('图片只支持－－－jpg');location.href='YX_Upfile4.aspx';</script>");
+                Response.End();
+            }
+
+            string file = sjname() + "." + filetype;
+            string path = Server.MapPath("~") + "\\YX_UpFile\\Big\\" + file;
+            string size = FileUpload1.FileContent.Length.ToString();
+
+
+            DrabeTra.SolsaLio_DB chanSql = new DrabeTra.SolsaLio_DB();
+            chanSql.System_Http();
+
+            FileUpload1.PostedFile.SaveAs(path);
+
+            Response.Write("<script>parent.document.form1.imgUrlx2.value+='" + webpath + file + "|';</script>");
+        }
+    }
+
+    public string sjname()
+    {
+        string sj = null;
+        string[] sjlist = new string[6];
+        sjlist[0] = System.DateTime.Now.Year.ToString();
+        sjlist[1] = System.DateTime.Now.Month.ToString();
+        sjlist[2] = System.DateTime.Now.Day.ToString();
+        sjlist[3] = System.DateTime.Now.TimeOfDay.Hours.ToString();
+        sjlist[4] = System.DateTime.Now.TimeOfDay.Minutes.ToString();
+        sjlist[5] = System.DateTime.Now.TimeOfDay.Milliseconds.ToString();
+        sj = sjlist[0] + sjlist[1] + sjlist[2] + sjlist[3] + sjlist[4] + sjlist[5];
+
+        return sj;
+    }
+}
