@@ -1,0 +1,8 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeFile="YX_UpFile3.aspx.cs" Inherits="Admin_Ad_YX_Upfile3" %>
+<html>
+<body>
+<form id="form1" runat="server">
+<asp:FileUpload ID="FileUpload1" runat="server" /> <asp:Button ID="Button1" runat="server" Text="上传" OnClick="Button1_Click" />
+</form>
+</body>
+</html>
