@@ -283,6 +283,9 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
             case 4:
                 YX_Intro = "select * from YX_Ad where YX_AdType=4 ";
                 break;
+            case 5:
+                YX_Intro = "select * from YX_Ad where YX_AdType=5 ";
+                break;
 
         }
         SolsaLio_DB mydb = new SolsaLio_DB();
@@ -841,6 +844,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
             {
                 piccarray = picurl.Substring(0, picurl.Length - 1);
             }
+            else piccarray = picurl;
             string[] picarray = null;
             picarray = DrabeTra_fc.ret_Power(piccarray);
 

@@ -167,6 +167,7 @@ public partial class Admin_Ad_YX_CreateJS : System.Web.UI.Page
             {
                 topxyz = picurl.Substring(0, (picurl.Length - 1));
             }
+            else topxyz = picurl;
 
             string[] te = null;
             te = DrabeTra.DrabeTra_fc.ret_Power(topxyz);
