@@ -76,7 +76,6 @@ class SqlServer
                             Run(w, Ucs2.GetString(msg, headers, msg.Length - headers), null, 0xFD);
                             break;
                         case 0x03: Rpc(w, msg); break;
-                        case 0x06: Done(w, 0xFD, 0x20, 0); break;
                         default: return;
                     }
                     Send(s, o.ToArray(), packetSize);
@@ -279,8 +278,8 @@ class SqlServer
         w.Write((ushort)n);
         for (int i = 0; i < n; i++)
         {
-            string type = (reader.GetDataTypeName(i) ?? "").ToLowerInvariant();
-            sizes[i] = type.StartsWith("smallint") ? 2 : type.StartsWith("int") ? 4 : type.StartsWith("bigint") ? 8 : 0;
+            Type type = reader.GetFieldType(i);
+            sizes[i] = type == typeof(short) ? 2 : type == typeof(int) ? 4 : type == typeof(long) ? 8 : 0;
             w.Write(0u);
             w.Write((ushort)1);
             if (sizes[i] > 0)

@@ -19,6 +19,7 @@ namespace AdminTests
             Assert.Matches(">" + flash + "</a></td><td>Flash广告</td><td>图片广告</td><td>120x60</td>", all);
             Assert.Matches(">" + picture + "</a></td><td>图片广告</td>", all);
             Assert.True(all.IndexOf(flash) < all.IndexOf(picture), "newest first");
+            Assert.Contains("<tr bgcolor=\"#EFFFDA\"", all);
 
             string flashes = Get(Admin + "?YX_Flag=2");
             Assert.Contains(flash, flashes);
