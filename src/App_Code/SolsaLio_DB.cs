@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web;
@@ -14,11 +13,15 @@ namespace DrabeTra
         public DataSet Db_ds(string sql, string table)
         {
             DataSet ds = new DataSet();
-            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["YX_Conn"].ConnectionString))
+            YX_sql db = new YX_sql();
+            db.Open();
+            try
             {
-                con.Open();
-                new SqlDataAdapter(sql, con).Fill(ds, table);
-                con.Close();
+                new SqlDataAdapter(sql, db.con).Fill(ds, table);
+            }
+            finally
+            {
+                db.Close();
             }
             return ds;
         }
