@@ -20,6 +20,7 @@ namespace AdminTests
             Assert.Matches(">" + picture + "</a></td><td>图片广告</td>", all);
             Assert.True(all.IndexOf(flash) < all.IndexOf(picture), "newest first");
             Assert.Contains("<tr bgcolor=\"#EFFFDA\"", all);
+            Assert.Equal("utf-8", Http.GetAsync(Admin).Result.Content.Headers.ContentType.CharSet);
 
             string flashes = Get(Admin + "?YX_Flag=2");
             Assert.Contains(flash, flashes);

@@ -13,7 +13,7 @@ namespace AdminTests
     {
         public const string Root = "http://127.0.0.1:8080/";
         public const string Admin = Root + "Admin/Ad/YX_AdminAd.aspx";
-        static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
+        public static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromMinutes(2) };
         public static readonly string Src = FindSrc();
 
         static Site()

@@ -22,6 +22,7 @@ namespace AdminTests
             Match m = Regex.Match(answer, "<script>parent.document.form1." + Regex.Escape(field) + "(" + folder + "\\d+\\.jpg)");
             Assert.True(m.Success, answer);
             Assert.True(File.Exists(Path.Combine(Src, m.Groups[1].Value)));
+            Assert.Contains("<form name=\"form1\"", Get(Admin));
         }
 
         [Fact]
