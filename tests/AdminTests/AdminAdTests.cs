@@ -1,5 +1,6 @@
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Xunit;
 using static AdminTests.Site;
 
@@ -8,7 +9,7 @@ namespace AdminTests
     public class AdminAdTests
     {
         [Fact]
-        public void ListsAllAdsAndOneType()
+        public async Task ListsAllAdsAndOneType()
         {
             string picture = NewName(), flash = NewName();
             AddAd(picture, "RadioButton4");
@@ -20,7 +21,7 @@ namespace AdminTests
             Assert.Matches(">" + picture + "</a></td><td>图片广告</td>", all);
             Assert.True(all.IndexOf(flash) < all.IndexOf(picture), "newest first");
             Assert.Contains("<tr bgcolor=\"#EFFFDA\"", all);
-            Assert.Equal("utf-8", Http.GetAsync(Admin).Result.Content.Headers.ContentType.CharSet);
+            Assert.Equal("utf-8", (await Http.GetAsync(Admin)).Content.Headers.ContentType.CharSet);
 
             string flashes = Get(Admin + "?YX_Flag=2");
             Assert.Contains(flash, flashes);
