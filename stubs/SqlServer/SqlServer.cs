@@ -42,9 +42,12 @@ class SqlServer
         }
     }
 
-    /// <summary>T-SQL that SQLite lacks: IDENTITY becomes an auto-numbered integer key</summary>
+    /// <summary>T-SQL that SQLite lacks: IDENTITY becomes an auto-numbered integer key.
+    /// An empty "in ()" list, which SQLite takes, is a syntax error in T-SQL.</summary>
     static string ToSqlite(string sql)
     {
+        if (Regex.IsMatch(sql, @"\bin\s*\(\s*\)", RegexOptions.IgnoreCase))
+            throw new Exception("Incorrect syntax near ')'.");
         return Regex.Replace(sql, @"\bint\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?\s+PRIMARY\s+KEY",
             "INTEGER PRIMARY KEY AUTOINCREMENT", RegexOptions.IgnoreCase);
     }

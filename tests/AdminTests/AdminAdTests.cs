@@ -79,13 +79,18 @@ namespace AdminTests
             string js = Js(name);
             Assert.Contains("var pics = '/YX_UpFile/Big/s1.jpg|/YX_UpFile/Big/s2.jpg';", js);
             Assert.Contains("var focus_width=300;", js);
+            Assert.Contains("<embed ID=\"focus_flash\" src=\"/include/playswf.swf\" ", js);
+
+            string typed = NewName();
+            AddSlide(typed, "YX_UpFile/Big/s9.jpg");
+            Assert.Contains("var pics = '/YX_UpFile/Big/s9.jpg';", Js(typed));
         }
 
         [Fact]
         public void AddsCoupletAdSplitBetweenBothSides()
         {
             string name = NewName();
-            Assert.Contains("保存并生成成功", AddCouplet(name, "YX_UpFile/Big/c1.jpg|YX_UpFile/Big/c2.jpg|"));
+            Assert.Contains("保存并生成成功", AddCouplet(name, "YX_UpFile/Big/c1.jpg|YX_UpFile/Big/c2.jpg"));
             Assert.Matches(name + "</a></td><td>对联广告</td>", Get(Admin + "?YX_Flag=4"));
             string js = Js(name);
             Assert.Matches("id=f1 [^\n]*<img src=../YX_UpFile/Big/c1.jpg [^\n]*</table>", js);
@@ -128,7 +133,7 @@ namespace AdminTests
             string name = NewName();
             AddCouplet(name, "YX_UpFile/Big/c1.jpg|YX_UpFile/Big/c2.jpg|");
             string url = Admin + "?YX_FS=Edit&YX_MID=" + IdOf(name);
-            Assert.Contains("value=\"YX_UpFile/Big/c1.jpg|YX_UpFile/Big/c2.jpg\"", Get(url));
+            Assert.Contains("value=\"YX_UpFile/Big/c1.jpg|YX_UpFile/Big/c2.jpg|\"", Get(url));
 
             string answer = Submit(url, "TextBox33", "YX_UpFile/Big/e1.jpg|YX_UpFile/Big/e2.jpg|YX_UpFile/Big/e3.jpg", "Button12", "保存");
             Assert.Contains("生成成功", answer);
@@ -152,18 +157,23 @@ namespace AdminTests
             Assert.Contains(kept, list);
             Assert.False(File.Exists(JsPath(a)) || File.Exists(JsPath(b)));
             Assert.True(File.Exists(JsPath(kept)));
+            Assert.Contains(kept, Submit(Admin, "Button2", "删除选中"));
         }
 
         [Fact]
         public void CreateJsRewritesEveryAdJs()
         {
-            string name = NewName();
+            string name = NewName(), slide = NewName();
             AddAd(name, "RadioButton4");
+            AddSlide(slide, "YX_UpFile/Big/s9.jpg");
             File.Delete(JsPath(name));
+            File.Delete(JsPath(slide));
             int count = int.Parse(Regex.Match(Get(Admin), "共有(\\d+)条记录").Groups[1].Value);
 
             Assert.Contains("生成成功，共生成" + count + "个JS", Get(Site.Root + "Admin/Ad/YX_CreateJS.aspx"));
             Assert.Contains("src=../YX_UpFile/Big/p.jpg", Js(name));
+            Assert.Contains("var pics = '/YX_UpFile/Big/s9.jpg';", Js(slide));
+            Assert.Contains("<embed ID=\"focus_flash\" src=\"/include/playswf.swf\" ", Js(slide));
         }
 
         [Fact]

@@ -365,6 +365,11 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
     protected void Button2_Click(object sender, EventArgs e)
     {
         string Str = SafeIdList(Request.Form["YX_CH"]);
+        if (Str == "")
+        {
+            Response.Redirect("YX_AdminAd.aspx");
+            return;
+        }
         //删除生成的文件
         delJS(Str);
         Exc_sql.Open();
@@ -664,7 +669,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         Ecom.Parameters.Add(new SqlParameter("@YX_AdHeight", SqlDbType.SmallInt));
         Ecom.Parameters["@YX_AdHeight"].Value = Convert.ToInt16(TextBox29.Text);
         Ecom.Parameters.Add(new SqlParameter("@YX_AdAddr", SqlDbType.VarChar, 2000));
-        Ecom.Parameters["@YX_AdAddr"].Value = UpPicStr(TextBox26.Text, "\\w\\|");
+        Ecom.Parameters["@YX_AdAddr"].Value = UpPicStr(TextBox26.Text + "|", "\\w\\|");
         Ecom.Parameters.Add(new SqlParameter("@YX_AdBz", SqlDbType.VarChar, 200));
         Ecom.Parameters["@YX_AdBz"].Value = TextBox31.Text;
         Ecom.Parameters.Add(new SqlParameter("@YX_Addtime", SqlDbType.VarChar, 50));
@@ -672,7 +677,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         Ecom.ExecuteNonQuery();
         Exc_sql.Close();
 
-        CreateJs(TextBox27.Text, TextBox28.Text, TextBox29.Text, UpPicStr(TextBox26.Text, "\\w\\|"), TextBox30.Text, TextBox25.Text, QC_CID);
+        CreateJs(TextBox27.Text, TextBox28.Text, TextBox29.Text, UpPicStr(TextBox26.Text + "|", "\\w\\|"), TextBox30.Text, TextBox25.Text, QC_CID);
 
         Response.Write("<script>alert('保存并生成成功');location.href='YX_AdminAd.aspx';</script>");
     }
@@ -732,7 +737,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         string str2 = "";
         if (adtype == 3)
         {
-            string[] picarray = picurl.Split('|');
+            string[] picarray = picurl.TrimEnd('|').Split('|');
             string mypic = "";
             for (int i = 0; i < picarray.Length; i++)
             {
@@ -744,14 +749,14 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
             str2 = str2 + ("var focus_height=" + height + "; \n" + "");
             str2 = str2 + ("var text_height=0; \n");
             str2 = str2 + ("var swf_height = focus_height+text_height; \n");
-            str2 = str2 + ("var pics = '" + mypic.Substring(0, mypic.Length - 3) + "';\n");
+            str2 = str2 + ("var pics = '" + mypic.Substring(0, mypic.Length - 1) + "';\n");
             str2 = str2 + ("var links = '" + adurl + "'; \n");
             str2 = str2 + ("var texts = '" + exp + "'; \n");
             str2 = str2 + ("document.write('<object ID=\"focus_flas\" classid=\"clsid:d27cdb6e-ae6d-11cf-96b8-444553540000\" codebase=\"http://fpdownload.macromedia.com/pub/shockwave/cabs/flash/swflash.cab#version=6,0,0,0\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\">'); \n");
             str2 = str2 + ("document.write('<param name=\"allowScriptAccess\" value=\"sameDomain\"><param name=\"movie\" value=\"" + new DrabeTra_CMS().Hope_SitUrl + ("include/playswf.swf\"><param name=\"quality\" value=\"high\"><param name=\"bgcolor\" value=\"#FFFFFF\">')" + "; \n"));
             str2 = str2 + ("document.write('<param name=\"menu\" value=\"false\"><param name=wmode value=\"opaque\">'); \n" + "");
             str2 = str2 + ("document.write('<param name=\"FlashVars\" value=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\">'); \n" + "");
-            str2 = str2 + ("document.write('<embed ID=\"focus_flash\" src=" + new DrabeTra_CMS().Hope_SitUrl + ("/include/playswf.swf\" wmode=\"opaque\" FlashVars=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\" menu=\"false\" bgcolor=\"#C5C5C5\" quality=\"high\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\" allowScriptAccess=\"sameDomain\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" />');") + "\n");
+            str2 = str2 + ("document.write('<embed ID=\"focus_flash\" src=\"" + new DrabeTra_CMS().Hope_SitUrl + ("include/playswf.swf\" wmode=\"opaque\" FlashVars=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\" menu=\"false\" bgcolor=\"#C5C5C5\" quality=\"high\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\" allowScriptAccess=\"sameDomain\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" />');") + "\n");
             str2 = str2 + ("\t\tdocument.write('</object>'); \n" + "");
             str2 = str2 + ("//-->");
         }

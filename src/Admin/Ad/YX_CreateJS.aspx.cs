@@ -53,7 +53,7 @@ public partial class Admin_Ad_YX_CreateJS : System.Web.UI.Page
 
         if (adtype == 3)
         {
-            string[] tttytw = picurl.Split('|');
+            string[] tttytw = picurl.TrimEnd('|').Split('|');
             sjstr = "";
             for (int i = 0; i < tttytw.Length; i++)
             {
@@ -65,14 +65,14 @@ public partial class Admin_Ad_YX_CreateJS : System.Web.UI.Page
             h_photourl = h_photourl + "var focus_height=" + height + "; \n";
             h_photourl += "var text_height=0; \n";
             h_photourl += "var swf_height = focus_height+text_height; \n";
-            h_photourl = h_photourl + "var pics = '" + sjstr.Substring(0, sjstr.Length - 3) + "';\n";
+            h_photourl = h_photourl + "var pics = '" + sjstr.Substring(0, sjstr.Length - 1) + "';\n";
             h_photourl = h_photourl + "var links = '" + adurl + "'; \n";
             h_photourl = h_photourl + "var texts = '" + exp + "'; \n";
             h_photourl += "document.write('<object ID=\"focus_flas\" classid=\"clsid:d27cdb6e-ae6d-11cf-96b8-444553540000\" codebase=\"http://fpdownload.macromedia.com/pub/shockwave/cabs/flash/swflash.cab#version=6,0,0,0\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\">'); \n";
             h_photourl = h_photourl + "document.write('<param name=\"allowScriptAccess\" value=\"sameDomain\"><param name=\"movie\" value=\"" + new DrabeTra.DrabeTra_CMS().Hope_SitUrl + "include/playswf.swf\"><param name=\"quality\" value=\"high\"><param name=\"bgcolor\" value=\"#FFFFFF\">'); \n";
             h_photourl += "document.write('<param name=\"menu\" value=\"false\"><param name=wmode value=\"opaque\">'); \n";
             h_photourl += "document.write('<param name=\"FlashVars\" value=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\">'); \n";
-            h_photourl = h_photourl + "document.write('<embed ID=\"focus_flash\" src=" + new DrabeTra.DrabeTra_CMS().Hope_SitUrl + "/include/playswf.swf\" wmode=\"opaque\" FlashVars=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\" menu=\"false\" bgcolor=\"#C5C5C5\" quality=\"high\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\" allowScriptAccess=\"sameDomain\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" />');\n\t\tdocument.write('</object>'); \n";
+            h_photourl = h_photourl + "document.write('<embed ID=\"focus_flash\" src=\"" + new DrabeTra.DrabeTra_CMS().Hope_SitUrl + "include/playswf.swf\" wmode=\"opaque\" FlashVars=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\" menu=\"false\" bgcolor=\"#C5C5C5\" quality=\"high\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\" allowScriptAccess=\"sameDomain\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" />');\n\t\tdocument.write('</object>'); \n";
             h_photourl += "//-->";          
 
         }

@@ -45,11 +45,11 @@ public partial class Admin_Ad_YX_Upfile4 : System.Web.UI.Page
         string sj = null;
         string[] sjlist = new string[6];
         sjlist[0] = System.DateTime.Now.Year.ToString();
-        sjlist[1] = System.DateTime.Now.Month.ToString();
-        sjlist[2] = System.DateTime.Now.Day.ToString();
-        sjlist[3] = System.DateTime.Now.TimeOfDay.Hours.ToString();
-        sjlist[4] = System.DateTime.Now.TimeOfDay.Minutes.ToString();
-        sjlist[5] = System.DateTime.Now.TimeOfDay.Milliseconds.ToString();
+        sjlist[1] = System.DateTime.Now.Month.ToString("00");
+        sjlist[2] = System.DateTime.Now.Day.ToString("00");
+        sjlist[3] = System.DateTime.Now.TimeOfDay.Hours.ToString("00");
+        sjlist[4] = System.DateTime.Now.TimeOfDay.Minutes.ToString("00");
+        sjlist[5] = System.DateTime.Now.ToString("ssfff");
         sj = sjlist[0] + sjlist[1] + sjlist[2] + sjlist[3] + sjlist[4] + sjlist[5];
 
         return sj;

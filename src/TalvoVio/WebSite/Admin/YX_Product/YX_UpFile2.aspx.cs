@@ -46,11 +46,11 @@ public partial class Admin_YX_Product_YX_UpFile2 : System.Web.UI.Page
     public string sjname()
     {
         string sjname = null;
-        string[] Mydate = {DateTime.Now.Year.ToString(),DateTime.Now.Month.ToString(),
-        DateTime.Now.Day.ToString(),
-        DateTime.Now.TimeOfDay.Hours.ToString(),
-        DateTime.Now.TimeOfDay.Minutes.ToString(),
-        DateTime.Now.TimeOfDay.Milliseconds.ToString()};
+        string[] Mydate = {DateTime.Now.Year.ToString(),DateTime.Now.Month.ToString("00"),
+        DateTime.Now.Day.ToString("00"),
+        DateTime.Now.TimeOfDay.Hours.ToString("00"),
+        DateTime.Now.TimeOfDay.Minutes.ToString("00"),
+        DateTime.Now.ToString("ssfff")};
         sjname = string.Concat(Mydate);
         return sjname;
     }
