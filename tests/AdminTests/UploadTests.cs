@@ -7,14 +7,14 @@ namespace AdminTests
 {
     public class UploadTests
     {
-        const string Ad = "Admin/Ad/", Product = "TalvoVio/WebSite/Admin/YX_Product/";
+        const string Ad = "Admin/Ad/", Product = "Admin/YX_Product/";
 
         [Theory]
         [InlineData(Product + "YX_UpFile2.aspx", "YX_UpFile/Big/", "T1.value='")]
         [InlineData(Product + "YX_Upfile.aspx", "YX_Image/Ad/", "imgUrl.value='")]
         [InlineData(Ad + "YX_UpFile3.aspx", "YX_UpFile/Big/", "imgUrlx.value+='")]
         [InlineData(Ad + "YX_Upfile4.aspx", "YX_UpFile/Big/", "imgUrlx2.value+='")]
-        [InlineData("TalvoVio/WebSite/Admin/YX_Ad/YX_Upfile5.aspx", "YX_UpFile/Big/", "TextBox26.value+='")]
+        [InlineData(Ad + "YX_Upfile5.aspx", "YX_UpFile/Big/", "TextBox26.value+='")]
         [InlineData(Ad + "YX_UpFile6.aspx", "YX_UpFile/Big/", "TextBox33.value+='")]
         public void SavesPictureAndFillsTheParentField(string page, string folder, string field)
         {

@@ -33,7 +33,7 @@
 <asp:RadioButton ID="RadioButton7" runat="server" GroupName="AddType" Text="漂浮" /><br />
 名称 <asp:TextBox ID="TextBox2" runat="server" /><br />
 图片 <input type="text" id="T1" runat="server" /><br />
-<iframe src="../../TalvoVio/WebSite/Admin/YX_Product/YX_UpFile2.aspx" width="400" height="40" frameborder="0"></iframe><br />
+<iframe src="../YX_Product/YX_UpFile2.aspx" width="400" height="40" frameborder="0"></iframe><br />
 链接 <asp:TextBox ID="TextBox5" runat="server" /><br />
 宽 <asp:TextBox ID="TextBox9" runat="server" /> 高 <asp:TextBox ID="TextBox10" runat="server" /><br />
 说明 <asp:TextBox ID="TextBox12" runat="server" /><br />
@@ -45,7 +45,7 @@
 <asp:RadioButton ID="RadioButton6" runat="server" GroupName="EditType" Text="漂浮" /><br />
 名称 <asp:TextBox ID="TextBox1" runat="server" /><br />
 图片 <input type="text" id="imgUrl" runat="server" /><br />
-<iframe src="../../TalvoVio/WebSite/Admin/YX_Product/YX_Upfile.aspx" width="400" height="40" frameborder="0"></iframe><br />
+<iframe src="../YX_Product/YX_Upfile.aspx" width="400" height="40" frameborder="0"></iframe><br />
 链接 <asp:TextBox ID="TextBox4" runat="server" /><br />
 宽 <asp:TextBox ID="TextBox6" runat="server" /> 高 <asp:TextBox ID="TextBox8" runat="server" /><br />
 说明 <asp:TextBox ID="TextBox3" runat="server" /><br />
@@ -78,7 +78,7 @@
 <asp:RadioButton ID="RadioButton9" runat="server" Text="对联广告" /><br />
 名称 <asp:TextBox ID="TextBox25" runat="server" /><br />
 图片 <asp:TextBox ID="TextBox26" runat="server" Width="400" /><br />
-<iframe src="../../TalvoVio/WebSite/Admin/YX_Ad/YX_Upfile5.aspx" width="400" height="40" frameborder="0"></iframe><br />
+<iframe src="YX_Upfile5.aspx" width="400" height="40" frameborder="0"></iframe><br />
 链接 <asp:TextBox ID="TextBox27" runat="server" /><br />
 宽 <asp:TextBox ID="TextBox28" runat="server" /> 高 <asp:TextBox ID="TextBox29" runat="server" /><br />
 说明 <asp:TextBox ID="TextBox30" runat="server" /><br />
