@@ -214,7 +214,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
                     break;
 
             }
-            SolsaLio_DB mydb = new SolsaLio_DB();
+            DrabeTra_DB mydb = new DrabeTra_DB();
             DataSet DS = mydb.Db_ds(YX_Intro, "YX_Prodect");
             dg1.DataSource = this.datalistbind(DS);
             dg1.DataBind();
@@ -288,7 +288,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
                 break;
 
         }
-        SolsaLio_DB mydb = new SolsaLio_DB();
+        DrabeTra_DB mydb = new DrabeTra_DB();
         DataSet DS = mydb.Db_ds(YX_Intro, "loginfo");
         PagedDataSource objPds = new PagedDataSource();
         objPds.DataSource = DS.Tables[0].DefaultView;

@@ -31,7 +31,7 @@ public partial class Admin_Ad_YX_UpFile6 : System.Web.UI.Page
             string size = FileUpload1.FileContent.Length.ToString();
 
 
-            DrabeTra.SolsaLio_DB chanSql = new DrabeTra.SolsaLio_DB();
+            DrabeTra.DrabeTra_DB chanSql = new DrabeTra.DrabeTra_DB();
             chanSql.System_Http();
 
             FileUpload1.PostedFile.SaveAs(path);

@@ -34,7 +34,7 @@ public partial class Admin_Ad_YX_Upfile5 : System.Web.UI.Page
             string bpath = Server.MapPath("~") + "\\YX_UpFile\\Big\\" + sjgs;
             string size;
             size = FileUpload1.FileContent.Length.ToString();
-            DrabeTra.SolsaLio_DB ch = new DrabeTra.SolsaLio_DB();
+            DrabeTra.DrabeTra_DB ch = new DrabeTra.DrabeTra_DB();
             ch.System_Http();
             FileUpload1.PostedFile.SaveAs(bpath);
             Response.Write("<script>parent.document.form1.TextBox26.value+='" + sj + sjgs + "|';</script>");

@@ -16,7 +16,7 @@ public partial class Admin_YX_Product_YX_UpFile2 : System.Web.UI.Page
     {
         if (FileUpload1.PostedFile != null)
         {
-            DrabeTra.SolsaLio_DB ch = new DrabeTra.SolsaLio_DB();
+            DrabeTra.DrabeTra_DB ch = new DrabeTra.DrabeTra_DB();
             string sj = "YX_UpFile/Big/";
             string sjgs;
             string name = FileUpload1.FileName;

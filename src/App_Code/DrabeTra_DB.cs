@@ -5,7 +5,7 @@ using System.Web;
 
 namespace DrabeTra
 {
-    public class SolsaLio_DB
+    public class DrabeTra_DB
     {
         /// <summary>
         /// 返回数据集，结果放在名为 table 的表中
