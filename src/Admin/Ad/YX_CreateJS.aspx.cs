@@ -41,23 +41,20 @@ public partial class Admin_Ad_YX_CreateJS : System.Web.UI.Page
 
     public void CreateJs(string adurl, string width, string height, string picurl, string exp, string jsname, int adtype)
     {
-        string td, sjstr;
-        td = "";
-        td = Server.MapPath("~") + "\\Include\\Ad\\" + jsname + ".JS";
-        StreamWriter sw = new StreamWriter(td, false, Encoding.UTF8);
-
-        string url = "<a href='" + adurl + "' target='_blank'><object classid=\"clsid:D27CDB6E-AE6D-11cf-96B8-444553540000\" codebase=\"http://download.macromedia.com/pub/shockwave/cabs/flash/swflash.cab#version=7,0,19,0\" width='" + width + "' height='" + height + "'>";
+        string Url, sjstr;
+        Url = Server.MapPath("~") + "\\Include\\Ad\\" + jsname + ".JS";
+        StreamWriter sw = new StreamWriter(Url, false, Encoding.UTF8);
 
         string h_photourl;
         h_photourl = "";
 
         if (adtype == 3)
         {
-            string[] tttytw = picurl.TrimEnd('|').Split('|');
+            string[] picarray = picurl.TrimEnd('|').Split('|');
             sjstr = "";
-            for (int i = 0; i < tttytw.Length; i++)
+            for (int i = 0; i < picarray.Length; i++)
             {
-                sjstr = sjstr + "" + new DrabeTra.DrabeTra_CMS().Hope_SitUrl + "" + tttytw[i].ToString() + "|";
+                sjstr = sjstr + new DrabeTra.DrabeTra_CMS().Hope_SitUrl + picarray[i] + "|";
             }
 
             h_photourl = "<!-- \n";
@@ -162,42 +159,37 @@ public partial class Admin_Ad_YX_CreateJS : System.Web.UI.Page
         string ku = "";
         if (adtype == 4 && picurl != null)
         {
-            string topxyz = picurl.Substring(picurl.Length - 1, 1);
-            if (topxyz == "|")
+            string piclist = picurl.Substring(picurl.Length - 1, 1);
+            if (piclist == "|")
             {
-                topxyz = picurl.Substring(0, (picurl.Length - 1));
+                piclist = picurl.Substring(0, picurl.Length - 1);
             }
-            else topxyz = picurl;
+            else piclist = picurl;
 
-            string[] te = null;
-            te = DrabeTra.DrabeTra_fc.ret_Power(topxyz);
-            int tex = te.Length;
-            int newxx, newxy;
-            newxx = 0;
-            newxy = 0;
+            string[] picarray = DrabeTra.DrabeTra_fc.ret_Power(piclist);
+            int PicNum = picarray.Length;
+            int PicNum2 = 0;
 
-            if ((tex % 2) == 0)
+            if (PicNum % 2 == 0)
             {
-                if (tex >= 2)
+                if (PicNum >= 2)
                 {
-                    newxx = tex / 2;
-                    newxy = tex / 2;
+                    PicNum2 = PicNum / 2;
                 }
                 else
                 {
-                    newxx = tex; ;
+                    PicNum2 = PicNum;
                 }
             }
             else
             {
-                if (tex >= 2)
+                if (PicNum >= 2)
                 {
-                    newxx = tex / 2 + 1;
-                    newxy = tex / 2;
+                    PicNum2 = PicNum / 2 + 1;
                 }
                 else
                 {
-                    newxx = tex; ;
+                    PicNum2 = PicNum;
                 }
             }
 
@@ -234,17 +226,17 @@ public partial class Admin_Ad_YX_CreateJS : System.Web.UI.Page
             ku += "right_1=(scr>840)?920:580  \n";
             ku += "document.write(\"<DIV   id=f1   style='left:   \"+left_1+\"px;   top:   215px;   POSITION:   absolute;'><table>";
 
-            for (int i = 0; i < newxx; i++)
+            for (int i = 0; i < PicNum2; i++)
             {
-                ku = ku + "<tr><td><img src=../" + te[i].ToString() + " border=0 width='70' height='70'></td></tr>";
+                ku = ku + "<tr><td><img src=../" + picarray[i] + " border=0 width='70' height='70'></td></tr>";
             }
 
             ku += "</table></div>\") \n";
             ku += "document.write(\"<DIV   id=f2   style='left:   \"+right_1+\"px;   top:   215px;   POSITION:   absolute;'><table>";
 
-            for (int i = newxx; i < tex; i++)
+            for (int i = PicNum2; i < PicNum; i++)
             {
-                ku = ku + "<tr><td><img src=../" + te[i].ToString() + " border=0 width='70' height='70'></td></tr>";
+                ku = ku + "<tr><td><img src=../" + picarray[i] + " border=0 width='70' height='70'></td></tr>";
             }
 
 
