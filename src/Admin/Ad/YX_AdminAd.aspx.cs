@@ -634,8 +634,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
     /// <returns>返回处理后的图片地址</returns>
     string UpPicStr(string str, string reg)
     {
-        bool Res = false;
-        Res = Regex.IsMatch(str, reg);
+        bool Res = Regex.IsMatch(str, reg);
         string Str;
         if (Res == true)
         {
@@ -727,13 +726,12 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
     /// <param name="adtype">广告类型</param>
     public void CreateJs(string adurl, string width, string height, string picurl, string exp, string jsname, int adtype)
     {
-        string Url = "";
-        Url = AdJsPath(jsname);
+        string Url = AdJsPath(jsname);
         if (Url == null)
         {
             throw new ArgumentException("Invalid JS name", "jsname");
         }
-        StreamWriter sw = new StreamWriter(@"" + Url + "", false, System.Text.Encoding.UTF8);
+        StreamWriter sw = new StreamWriter(Url, false, System.Text.Encoding.UTF8);
         string str2 = "";
         if (adtype == 3)
         {
@@ -741,7 +739,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
             string mypic = "";
             for (int i = 0; i < picarray.Length; i++)
             {
-                mypic = mypic + "" + new DrabeTra_CMS().Hope_SitUrl + @"" + picarray[i].ToString() + "|";
+                mypic = mypic + new DrabeTra_CMS().Hope_SitUrl + picarray[i] + "|";
 
             }
             str2 = str2 + ("<!-- \n");
@@ -844,14 +842,13 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         string sHTMLx = "";
         if (adtype == 4 && picurl != null)
         {
-            string piccarray = picurl.Substring(picurl.Length - 1, 1);
-            if (piccarray == "|")
+            string piclist = picurl.Substring(picurl.Length - 1, 1);
+            if (piclist == "|")
             {
-                piccarray = picurl.Substring(0, picurl.Length - 1);
+                piclist = picurl.Substring(0, picurl.Length - 1);
             }
-            else piccarray = picurl;
-            string[] picarray = null;
-            picarray = DrabeTra_fc.ret_Power(piccarray);
+            else piclist = picurl;
+            string[] picarray = DrabeTra_fc.ret_Power(piclist);
 
             int PicNum = picarray.Length;
             int PicNum2 = 0;
