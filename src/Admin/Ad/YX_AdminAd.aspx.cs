@@ -245,12 +245,12 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         if (!objPds.IsFirstPage)
         {
             prev.NavigateUrl = Request.CurrentExecutionFilePath + "?iPage=" +
-            Convert.ToInt32(CurPage - 1).ToString() + "&YX_Flag=" + Flag;
+            (CurPage - 1) + "&YX_Flag=" + Flag;
         }
         start.NavigateUrl = Request.CurrentExecutionFilePath + "?iPage=" + 1 + "&YX_Flag=" + Flag;
         if (!objPds.IsLastPage)
         {
-            next.NavigateUrl = Request.CurrentExecutionFilePath + "?ipage=" + Convert.ToInt32(CurPage + 1).ToString() + "&YX_Flag=" + Flag;
+            next.NavigateUrl = Request.CurrentExecutionFilePath + "?ipage=" + (CurPage + 1) + "&YX_Flag=" + Flag;
         }
         max.NavigateUrl = Request.CurrentExecutionFilePath + "?iPage=" + objPds.PageCount + "&YX_Flag=" + Flag;
         if (!IsPostBack)
@@ -307,12 +307,12 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         if (!objPds.IsFirstPage)
         {
             prev.NavigateUrl = Request.CurrentExecutionFilePath + "?iPage=" +
-            Convert.ToInt32(CurPage - 1).ToString() + "&YX_Flag=" + Flag;
+            (CurPage - 1) + "&YX_Flag=" + Flag;
         }
         start.NavigateUrl = Request.CurrentExecutionFilePath + "?iPage=" + 1 + "&YX_Flag=" + Flag;
         if (!objPds.IsLastPage)
         {
-            next.NavigateUrl = Request.CurrentExecutionFilePath + "?ipage=" + Convert.ToInt32(CurPage + 1).ToString() + "&YX_Flag=" + Flag;
+            next.NavigateUrl = Request.CurrentExecutionFilePath + "?ipage=" + (CurPage + 1) + "&YX_Flag=" + Flag;
         }
         max.NavigateUrl = Request.CurrentExecutionFilePath + "?iPage=" + objPds.PageCount + "&YX_Flag=" + Flag;
         if (!IsPostBack)
@@ -420,7 +420,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         StringBuilder strBud = new StringBuilder();
         strBud.Append("update YX_Ad set YX_AdType=@YX_AdType,YX_AdName=@YX_AdName,YX_AdUrl=@YX_AdUrl,");
         strBud.Append("YX_AdExp=@YX_AdExp,YX_AdWidth=@YX_AdWidth,YX_AdHeight=@YX_AdHeight,");
-        strBud.Append("YX_AdAddr=@YX_AdAddr,YX_AdBz=@YX_AdBz,YX_Addtime=@YX_Addtime where YX_ID=" + System.Convert.ToInt16(YX_MID) + "");
+        strBud.Append("YX_AdAddr=@YX_AdAddr,YX_AdBz=@YX_AdBz,YX_Addtime=@YX_Addtime where YX_ID=" + System.Convert.ToInt16(YX_MID));
         SqlCommand Ecom = new SqlCommand(strBud.ToString(), Exc_sql.con);
         Ecom.Parameters.Add(new SqlParameter("@YX_AdType", SqlDbType.SmallInt));
         Ecom.Parameters["@YX_AdType"].Value = QC_CID;
@@ -600,7 +600,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         StringBuilder strBud = new StringBuilder();
         strBud.Append("update YX_Ad set YX_AdType=@YX_AdType,YX_AdName=@YX_AdName,YX_AdUrl=@YX_AdUrl,");
         strBud.Append("YX_AdExp=@YX_AdExp,YX_AdWidth=@YX_AdWidth,YX_AdHeight=@YX_AdHeight,");
-        strBud.Append("YX_AdAddr=@YX_AdAddr,YX_AdBz=@YX_AdBz,YX_Addtime=@YX_Addtime where YX_ID=" + System.Convert.ToInt16(YX_MID) + "");
+        strBud.Append("YX_AdAddr=@YX_AdAddr,YX_AdBz=@YX_AdBz,YX_Addtime=@YX_Addtime where YX_ID=" + System.Convert.ToInt16(YX_MID));
         SqlCommand Ecom = new SqlCommand(strBud.ToString(), Exc_sql.con);
         Ecom.Parameters.Add(new SqlParameter("@YX_AdType", SqlDbType.SmallInt));
         Ecom.Parameters["@YX_AdType"].Value = QC_CID;
@@ -690,7 +690,7 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
         StringBuilder strBud = new StringBuilder();
         strBud.Append("update YX_Ad set YX_AdType=@YX_AdType,YX_AdName=@YX_AdName,YX_AdUrl=@YX_AdUrl,");
         strBud.Append("YX_AdExp=@YX_AdExp,YX_AdWidth=@YX_AdWidth,YX_AdHeight=@YX_AdHeight,");
-        strBud.Append("YX_AdAddr=@YX_AdAddr,YX_AdBz=@YX_AdBz,YX_Addtime=@YX_Addtime where YX_ID=" + System.Convert.ToInt16(YX_MID) + "");
+        strBud.Append("YX_AdAddr=@YX_AdAddr,YX_AdBz=@YX_AdBz,YX_Addtime=@YX_Addtime where YX_ID=" + System.Convert.ToInt16(YX_MID));
         SqlCommand Ecom = new SqlCommand(strBud.ToString(), Exc_sql.con);
         Ecom.Parameters.Add(new SqlParameter("@YX_AdType", SqlDbType.SmallInt));
         Ecom.Parameters["@YX_AdType"].Value = QC_CID;
@@ -743,19 +743,19 @@ public partial class Admin_Ad_YX_AdminAd : System.Web.UI.Page
 
             }
             str2 = str2 + ("<!-- \n");
-            str2 = str2 + ("var focus_width=" + width + ";  \n " + "");
-            str2 = str2 + ("var focus_height=" + height + "; \n" + "");
+            str2 = str2 + ("var focus_width=" + width + ";  \n ");
+            str2 = str2 + ("var focus_height=" + height + "; \n");
             str2 = str2 + ("var text_height=0; \n");
             str2 = str2 + ("var swf_height = focus_height+text_height; \n");
             str2 = str2 + ("var pics = '" + mypic.Substring(0, mypic.Length - 1) + "';\n");
             str2 = str2 + ("var links = '" + adurl + "'; \n");
             str2 = str2 + ("var texts = '" + exp + "'; \n");
             str2 = str2 + ("document.write('<object ID=\"focus_flas\" classid=\"clsid:d27cdb6e-ae6d-11cf-96b8-444553540000\" codebase=\"http://fpdownload.macromedia.com/pub/shockwave/cabs/flash/swflash.cab#version=6,0,0,0\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\">'); \n");
-            str2 = str2 + ("document.write('<param name=\"allowScriptAccess\" value=\"sameDomain\"><param name=\"movie\" value=\"" + new DrabeTra_CMS().Hope_SitUrl + ("include/playswf.swf\"><param name=\"quality\" value=\"high\"><param name=\"bgcolor\" value=\"#FFFFFF\">')" + "; \n"));
-            str2 = str2 + ("document.write('<param name=\"menu\" value=\"false\"><param name=wmode value=\"opaque\">'); \n" + "");
-            str2 = str2 + ("document.write('<param name=\"FlashVars\" value=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\">'); \n" + "");
-            str2 = str2 + ("document.write('<embed ID=\"focus_flash\" src=\"" + new DrabeTra_CMS().Hope_SitUrl + ("include/playswf.swf\" wmode=\"opaque\" FlashVars=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\" menu=\"false\" bgcolor=\"#C5C5C5\" quality=\"high\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\" allowScriptAccess=\"sameDomain\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" />');") + "\n");
-            str2 = str2 + ("\t\tdocument.write('</object>'); \n" + "");
+            str2 = str2 + ("document.write('<param name=\"allowScriptAccess\" value=\"sameDomain\"><param name=\"movie\" value=\"" + new DrabeTra_CMS().Hope_SitUrl + "include/playswf.swf\"><param name=\"quality\" value=\"high\"><param name=\"bgcolor\" value=\"#FFFFFF\">'); \n");
+            str2 = str2 + ("document.write('<param name=\"menu\" value=\"false\"><param name=wmode value=\"opaque\">'); \n");
+            str2 = str2 + ("document.write('<param name=\"FlashVars\" value=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\">'); \n");
+            str2 = str2 + ("document.write('<embed ID=\"focus_flash\" src=\"" + new DrabeTra_CMS().Hope_SitUrl + "include/playswf.swf\" wmode=\"opaque\" FlashVars=\"pics='+pics+'&links='+links+'&texts='+texts+'&borderwidth='+focus_width+'&borderheight='+focus_height+'&textheight='+text_height+'\" menu=\"false\" bgcolor=\"#C5C5C5\" quality=\"high\" width=\"'+ focus_width +'\" height=\"'+ swf_height +'\" allowScriptAccess=\"sameDomain\" type=\"application/x-shockwave-flash\" pluginspage=\"http://www.macromedia.com/go/getflashplayer\" />');\n");
+            str2 = str2 + ("\t\tdocument.write('</object>'); \n");
             str2 = str2 + ("//-->");
         }
         string r = "";
